@@ -40,7 +40,7 @@ namespace Agilent.Vee.SCPITool
             NewToken,
         }
 
-        private static string m_namespace = "http://www.scpidl.example/schemas/SCPIDL/2008";
+        private static string m_namespace = SCPIkeyWords.c_SCPIDefineNamespace;
 
         static XMLCreater xmlCreater = null;
 
