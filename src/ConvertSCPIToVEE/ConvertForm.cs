@@ -401,14 +401,14 @@ namespace Agilent.Vee.SCPITool
                                 {
                                     continue;
                                 }
-                                commandExample += example;
+                                commandExample = commandExample + "\n" + example;
                                 break;
                             case "QueryOnly":
                                 if (String.IsNullOrEmpty(example))
                                 {
                                     continue;
                                 }
-                                queryExample += example;
+                                queryExample = queryExample + "\n" + example;
                                 break;
                             case "CommandAndQuery":
                                 if (String.IsNullOrEmpty(example))
@@ -417,11 +417,11 @@ namespace Agilent.Vee.SCPITool
                                 }
                                 if (example.Contains("?"))
                                 {
-                                    queryExample = example;
+                                    queryExample = queryExample + "\n" + example;
                                 }
                                 else
                                 {
-                                    commandExample += example;
+                                    commandExample = commandExample + "\n" + example;
                                 }
                                 break;
                             default:
@@ -495,7 +495,7 @@ namespace Agilent.Vee.SCPITool
                                         }
                                         if (currentLine.Trim().Contains("?"))
                                         {
-                                            queryExample = currentLine.Trim();
+                                            queryExample = queryExample + "\n" + currentLine.Trim();
                                         }
                                         else
                                         {
@@ -702,7 +702,7 @@ namespace Agilent.Vee.SCPITool
             XmlElement responseNode = document.CreateElement("Response", m_namespace);
             responseNode.SetAttribute("name", name);
             responseNode.SetAttribute("semanticType", semanticType);
-            XmlElement characterNode = parameterNode.SelectSingleNode("default:Character", ns) as XmlElement;
+            XmlElement characterNode = parameterNode.SelectSingleNode("default:Character | default:ParameterTypeRef", ns) as XmlElement;
             if (characterNode != null)
             {
                 responseNode.AppendChild(characterNode.CloneNode(true));
@@ -1240,13 +1240,13 @@ namespace Agilent.Vee.SCPITool
                     break;
                 case "time":
                 case "voltage":
+                case "current":
                 case "range":
                 case "value":
                 case "amplitude":
                 case "offset":
                     semanticType = "Real";
                     break;
-                case "current":
                 case "clock":
                 case "bit":
                 case "count_value":
@@ -1267,7 +1267,7 @@ namespace Agilent.Vee.SCPITool
                 case "integer":
                 case "real":
                 case "string":
-                    semanticType = parameter;
+                    semanticType = generateName(parameter);
                     name = "parameter";
                     break;
                 default:
@@ -1522,6 +1522,10 @@ namespace Agilent.Vee.SCPITool
                     resultName += generateName(currentParameter);
                 }
             }
+            if (!IsValidStartCharForCommand(resultName[0]))
+            {
+                resultName = "E" + resultName;
+            }
             bool isDuplicated = false;
 
             do
@@ -1538,10 +1542,6 @@ namespace Agilent.Vee.SCPITool
                     }
                 }
             } while (isDuplicated);
-            if (!IsValidStartCharForCommand(resultName[0]))
-            {
-                resultName = "E" + resultName;
-            }
             return resultName;
         }
 
@@ -1590,14 +1590,14 @@ namespace Agilent.Vee.SCPITool
 
             if (root is XmlElement)
             {
-                if (root.ChildNodes.Count <= 1)
-                {
-                    return;
-                }
-
                 foreach(XmlNode node in root.ChildNodes)
                 {
                     RecurselySortXML(node);
+                }
+
+                if (root.ChildNodes.Count <= 1)
+                {
+                    return;
                 }
 
                 foreach (var child in

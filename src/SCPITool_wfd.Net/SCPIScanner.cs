@@ -144,6 +144,7 @@ namespace Agilent.Vee.SCPITool
 
                         case '[':
                             retToken = CreateTokenHelper(SCPITokenType.LeftSquareBracket);
+                            retToken.Lexeme = chr1.ToString();
                             m_currentColumn++;
                             return retToken;
 

@@ -21,7 +21,7 @@ namespace Agilent.Vee.SCPITool.Tests
                 "Syntax: DATA <value>{,<value>}\n" +
                 "Syntax: MEASure:VOLTage? [<range>[,<resolution>]]\n").document;
 
-            Assert.Equal("voltage:Real current:Integer mode:String parameter:integer foo:String",
+            Assert.Equal("voltage:Real current:Real mode:String parameter:Integer foo:String",
                 Describe(Parameters(document, "APPLy").ChildNodes, "name"));
             XmlElement route = Parameters(document, "ROUTe");
             Assert.Equal("ChannelList:String", Describe(route.ChildNodes, "name"));
@@ -38,10 +38,13 @@ namespace Agilent.Vee.SCPITool.Tests
                 "Syntax: ARM:SOURce {BUS|IMM|EXT}\n" +
                 "Syntax: OUTPut {ON|OFF}\n" +
                 "Syntax: DISPlay {ON|OFF|none}\n" +
-                "Syntax: CHANnel {1|2}\n").document;
+                "Syntax: CHANnel {1|2}\n" +
+                "Syntax: SLOT {1|2|none}\n" +
+                "Syntax: POWer {ON|OFF}\n" +
+                "        POWer?\n").document;
             XmlElement root = document.DocumentElement;
 
-            Assert.Equal("OnOff BusImmExt OnOff1 E12",
+            Assert.Equal("OnOff BusImmExt OnOff1 E12 E121",
                 Describe(Select(root, "s:GlobalDefinitions/s:Enum"), "name"));
             foreach (string rootNode in new[] { "TRIGger", "ARM" })
             {
@@ -50,6 +53,8 @@ namespace Agilent.Vee.SCPITool.Tests
             Assert.Equal("OnOff1", One(Parameters(document, "DISPlay"), "s:Parameter/s:Character/s:EnumRef").GetAttribute("name"));
             Assert.Equal("E12", One(Parameters(document, "CHANnel"), "s:Parameter/s:Character/s:EnumRef").GetAttribute("name"));
             Assert.Equal("OnOff", One(Parameters(document, "OUTPut"), "s:Parameter[@semanticType='ParameterType']/s:ParameterTypeRef").GetAttribute("name"));
+            Assert.Equal("E121", One(Parameters(document, "SLOT"), "s:Parameter/s:Character/s:EnumRef").GetAttribute("name"));
+            Assert.Equal("OnOff", One(document.DocumentElement, "s:SubsystemCommands/s:RootNode[@mnemonic='POWer']/s:SubsystemCommand/s:QuerySyntaxes/s:QuerySyntax/s:Responses/s:Response[@semanticType='ParameterType']/s:ParameterTypeRef").GetAttribute("name"));
         }
     }
 }

@@ -32,8 +32,8 @@ namespace Agilent.Vee.SCPITool.Tests
                 T.LeftTriangleBrackets, T.Command, T.RightTriangleBrackets, T.Query, T.Asterisk,
                 T.Command, T.Eof
             }, tokens.Select(t => t.TokenType).ToArray());
-            Assert.Equal("SOURce : ] VOLTage { ON | OFF } , < n > ? * END",
-                string.Join(" ", tokens.Skip(1).Take(16).Select(t => t.Lexeme)));
+            Assert.Equal("[ SOURce : ] VOLTage { ON | OFF } , < n > ? * END",
+                string.Join(" ", tokens.Take(17).Select(t => t.Lexeme)));
             Assert.Same(SCPIToken.EofToken, scanner.GetNextToken());
         }
     }
