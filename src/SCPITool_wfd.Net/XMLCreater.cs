@@ -10,7 +10,7 @@ namespace Agilent.Vee.SCPITool
         public XmlDocument document;
         public XmlElement root;
         public XmlNode subSystemNode;
-        static string m_namespace = "http://www.agilent.com/schemas/SCPIDL/2008";
+        static string m_namespace = SCPIkeyWords.c_SCPIDefineNamespace;
 
         public void Initialize(string friendlyName, string providerName)
         {
