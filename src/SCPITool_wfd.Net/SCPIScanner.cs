@@ -273,19 +273,19 @@ namespace Agilent.Vee.SCPITool
             char prevChar = '\0';
             while (m_input.Peek() != -1)
             {
-                char luaChar = (char)m_input.Read();
+                char currentChar = (char)m_input.Read();
                 m_currentColumn++;
 
-                if (luaChar != '\n')
+                if (currentChar != '\n')
                 {
-                    if (luaChar == delimiter && prevChar != '\\')
+                    if (currentChar == delimiter && prevChar != '\\')
                     {
                         break;
                     }
 
-                    stringLiteral.Append(luaChar);
+                    stringLiteral.Append(currentChar);
                 }
-                prevChar = luaChar;
+                prevChar = currentChar;
             }
 
             return stringLiteral.ToString();
