@@ -244,7 +244,6 @@ namespace Agilent.Vee.SCPITool
 
         private static void InsertSCPICommand(SCPICommand command, XmlElement parentXmlNode)
         {
-            SCPIToken token = new SCPIToken();
             string querySyntax = command.querySyntax;
             string commandSyntax = command.commandSyntax;
             string commandParameter = string.Empty;
@@ -583,8 +582,7 @@ namespace Agilent.Vee.SCPITool
                             }
                             else
                             {
-                                String suffix = GetSuffix();
-                                syntaxItem.suffix = suffix;
+                                syntaxItem.suffix = GetSuffix();
                             }
                         }
                         break;
@@ -839,8 +837,6 @@ namespace Agilent.Vee.SCPITool
 
         private static XmlElement GetFixedParameter(string value)
         {
-            XmlNamespaceManager ns = new XmlNamespaceManager(document.NameTable);
-            ns.AddNamespace("default", m_namespace);
             XmlElement resultNode = document.CreateElement("Parameter", m_namespace);
             List<string> parametersList = new List<string>();
             parametersList.Add(value);
