@@ -7,7 +7,7 @@ using static Agilent.Vee.SCPITool.Tests.Conversion;
 
 namespace Agilent.Vee.SCPITool.Tests
 {
-    public class JobTests
+    public class ConvertFormTests
     {
         const string Reference =
             "Syntax: TRIGger:SOURce {BUS|IMMediate|EXTernal}\n" +
