@@ -54,7 +54,7 @@ namespace Agilent.Vee.SCPITool.Tests
             Assert.Equal("E12", One(Parameters(document, "CHANnel"), "s:Parameter/s:Character/s:EnumRef").GetAttribute("name"));
             Assert.Equal("OnOff", One(Parameters(document, "OUTPut"), "s:Parameter[@semanticType='ParameterType']/s:ParameterTypeRef").GetAttribute("name"));
             Assert.Equal("E121", One(Parameters(document, "SLOT"), "s:Parameter/s:Character/s:EnumRef").GetAttribute("name"));
-            Assert.Equal("OnOff", One(document.DocumentElement, "s:SubsystemCommands/s:RootNode[@mnemonic='POWer']/s:SubsystemCommand/s:QuerySyntaxes/s:QuerySyntax/s:Responses/s:Response[@semanticType='ParameterType']/s:ParameterTypeRef").GetAttribute("name"));
+            Assert.Equal("OnOff", One(root, "s:SubsystemCommands/s:RootNode[@mnemonic='POWer']/s:SubsystemCommand/s:QuerySyntaxes/s:QuerySyntax/s:Responses/s:Response[@semanticType='ParameterType']/s:ParameterTypeRef").GetAttribute("name"));
         }
     }
 }
