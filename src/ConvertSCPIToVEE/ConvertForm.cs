@@ -1608,10 +1608,10 @@ namespace Agilent.Vee.SCPITool
 
         private void m_BrowseButton_Click(object sender, EventArgs e)
         {
-            m_supportGroupBox.Enabled = false;
-            m_optionGroupBox.Enabled = false;
             if (m_openFileDialog.ShowDialog() == DialogResult.OK)
             {
+                m_supportGroupBox.Enabled = false;
+                m_optionGroupBox.Enabled = false;
                 m_OKButton.Enabled = true;
 
                 string file = m_openFileDialog.FileName;
@@ -1645,7 +1645,7 @@ namespace Agilent.Vee.SCPITool
                     catch (Exception ex)
                     {
                         string commandSytx = command.commandSyntax + "    " + command.querySyntax;
-                        string message = string.Format("convert command {0} failed\n" + ex.Message, commandSytx);
+                        string message = string.Format("convert command {0} failed\n{1}", commandSytx, ex.Message);
                         MessageBox.Show(message, "Convertion failed");
                     }
                 }

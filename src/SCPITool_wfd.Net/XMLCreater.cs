@@ -16,8 +16,10 @@ namespace Agilent.Vee.SCPITool
         {
             document = new XmlDocument();
             Assembly asm = Assembly.GetExecutingAssembly();
-            Stream inputStream = asm.GetManifestResourceStream("SCPITool.globalDefinitions.xml");
-            document.Load(inputStream);
+            using (Stream inputStream = asm.GetManifestResourceStream("SCPITool.globalDefinitions.xml"))
+            {
+                document.Load(inputStream);
+            }
 
             root = document.DocumentElement;
             root.SetAttribute("friendlyName", friendlyName);
